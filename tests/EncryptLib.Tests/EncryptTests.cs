@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace EncryptLib.Tests
+{
+    public class EncryptTests : IDisposable
+    {
+        private const string CryptoKey = "0123456789abcdef0123456789abcdef";
+        private const string CryptoIv = "fedcba9876543210";
+        private const string Text = "Hello, 世界 – ünïcode";
+
+        private readonly EncryptTool tool = new Encrypt();
+        private readonly string dir = Directory.CreateTempSubdirectory().FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        //建立源文件并加密, 返回加密文件
+        private string EncryptSourceFile(string SourceFile)
+        {
+            string EncryptFile = Path.Combine(dir, "source.enc");
+            File.WriteAllText(SourceFile, Text);
+            tool.AesEncryptFile(SourceFile, EncryptFile, CryptoKey);
+            return EncryptFile;
+        }
+
+        [Fact]
+        public void AesBase64RoundTrip()
+        {
+            string EncryptString = tool.AesEncryptBase64(Text, CryptoKey, CryptoIv);
+
+            Assert.NotEqual(Text, EncryptString);
+            Assert.Equal(Text, tool.AesDecryptBase64(EncryptString, CryptoKey, CryptoIv));
+        }
+
+        [Fact]
+        public void EncodeStringRoundTrip()
+        {
+            string EncodeString = tool.GetEncodeString(Text, CryptoKey);
+
+            Assert.Equal(Text, tool.GetDecodeString(EncodeString, CryptoKey));
+        }
+
+        [Fact]
+        public void FileRoundTrip()
+        {
+            string SourceFile = Path.Combine(dir, "source.txt");
+            string DecryptFile = Path.Combine(dir, "source.dec");
+            string EncryptFile = EncryptSourceFile(SourceFile);
+            tool.AesDecryptFile(EncryptFile, DecryptFile, CryptoKey);
+
+            Assert.NotEqual(File.ReadAllBytes(SourceFile), File.ReadAllBytes(EncryptFile));
+            Assert.Equal(File.ReadAllBytes(SourceFile), File.ReadAllBytes(DecryptFile));
+        }
+
+        [Fact]
+        public void FileDataReadBack()
+        {
+            string EncryptFile = EncryptSourceFile(Path.Combine(dir, "source.txt"));
+
+            Assert.Equal(Text, tool.GetAesDecryptFileData(EncryptFile, CryptoKey));
+        }
+
+        [Fact]
+        public void WrongKeyLengthGivesEmpty()
+        {
+            Assert.Equal("", tool.AesEncryptBase64(Text, "short key", CryptoIv));
+        }
+
+        [Fact]
+        public void FileCallsWithoutInputWriteNothing()
+        {
+            string SourceFile = Path.Combine(dir, "source.txt");
+            string MissingFile = Path.Combine(dir, "missing.txt");
+            string OutputFile = Path.Combine(dir, "output");
+            string EncryptFile = EncryptSourceFile(SourceFile);
+
+            tool.AesEncryptFile(SourceFile, OutputFile, "");
+            tool.AesEncryptFile(MissingFile, OutputFile, CryptoKey);
+            tool.AesDecryptFile(EncryptFile, OutputFile, "");
+            tool.AesDecryptFile(MissingFile, OutputFile, CryptoKey);
+
+            Assert.False(File.Exists(OutputFile));
+            Assert.Equal("", tool.GetAesDecryptFileData(EncryptFile, ""));
+            Assert.Equal("", tool.GetAesDecryptFileData(MissingFile, CryptoKey));
+        }
+    }
+}
