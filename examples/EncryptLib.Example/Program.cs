@@ -18,6 +18,7 @@ namespace EncryptLib.Example
             string CryptoIv = args[1];
             string Text = args[2];
             string SourceFile = args[3];
+            string EncryptFile = SourceFile + ".enc";
             EncryptTool tool = new Encrypt();
 
             //AES-CBC: 密钥与向量
@@ -31,9 +32,9 @@ namespace EncryptLib.Example
             Console.WriteLine(tool.GetDecodeString(EncodeString, CryptoKey));
 
             //文件加密与解密
-            tool.AesEncryptFile(SourceFile, SourceFile + ".enc", CryptoKey);
-            tool.AesDecryptFile(SourceFile + ".enc", SourceFile + ".dec", CryptoKey);
-            Console.WriteLine(tool.GetAesDecryptFileData(SourceFile + ".enc", CryptoKey));
+            tool.AesEncryptFile(SourceFile, EncryptFile, CryptoKey);
+            tool.AesDecryptFile(EncryptFile, SourceFile + ".dec", CryptoKey);
+            Console.WriteLine(tool.GetAesDecryptFileData(EncryptFile, CryptoKey));
             #endregion
         }
     }

@@ -12,6 +12,7 @@ namespace EncryptLib.Tests
 
         private readonly EncryptTool tool = new Encrypt();
         private readonly string dir = Directory.CreateTempSubdirectory().FullName;
+        private string SourceFile => Path.Combine(dir, "source.txt");
 
         public void Dispose()
         {
@@ -19,7 +20,7 @@ namespace EncryptLib.Tests
         }
 
         //建立源文件并加密, 返回加密文件
-        private string EncryptSourceFile(string SourceFile)
+        private string EncryptSourceFile()
         {
             string EncryptFile = Path.Combine(dir, "source.enc");
             File.WriteAllText(SourceFile, Text);
@@ -47,9 +48,8 @@ namespace EncryptLib.Tests
         [Fact]
         public void FileRoundTrip()
         {
-            string SourceFile = Path.Combine(dir, "source.txt");
             string DecryptFile = Path.Combine(dir, "source.dec");
-            string EncryptFile = EncryptSourceFile(SourceFile);
+            string EncryptFile = EncryptSourceFile();
             tool.AesDecryptFile(EncryptFile, DecryptFile, CryptoKey);
 
             Assert.NotEqual(File.ReadAllBytes(SourceFile), File.ReadAllBytes(EncryptFile));
@@ -59,7 +59,7 @@ namespace EncryptLib.Tests
         [Fact]
         public void FileDataReadBack()
         {
-            string EncryptFile = EncryptSourceFile(Path.Combine(dir, "source.txt"));
+            string EncryptFile = EncryptSourceFile();
 
             Assert.Equal(Text, tool.GetAesDecryptFileData(EncryptFile, CryptoKey));
         }
@@ -73,10 +73,9 @@ namespace EncryptLib.Tests
         [Fact]
         public void FileCallsWithoutInputWriteNothing()
         {
-            string SourceFile = Path.Combine(dir, "source.txt");
             string MissingFile = Path.Combine(dir, "missing.txt");
             string OutputFile = Path.Combine(dir, "output");
-            string EncryptFile = EncryptSourceFile(SourceFile);
+            string EncryptFile = EncryptSourceFile();
 
             tool.AesEncryptFile(SourceFile, OutputFile, "");
             tool.AesEncryptFile(MissingFile, OutputFile, CryptoKey);
