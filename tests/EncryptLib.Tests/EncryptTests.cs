@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
 using Xunit;
 
 namespace EncryptLib.Tests
@@ -49,8 +51,12 @@ namespace EncryptLib.Tests
         public void FileRoundTrip()
         {
             string DecryptFile = Path.Combine(dir, "source.dec");
+            CultureInfo Culture = CultureInfo.CurrentCulture;
+            //时间戳与日期分隔符无关 (ko-KR: ". ")
+            CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
             string EncryptFile = EncryptSourceFile();
             tool.AesDecryptFile(EncryptFile, DecryptFile, CryptoKey);
+            CultureInfo.CurrentCulture = Culture;
 
             Assert.NotEqual(File.ReadAllBytes(SourceFile), File.ReadAllBytes(EncryptFile));
             Assert.Equal(File.ReadAllBytes(SourceFile), File.ReadAllBytes(DecryptFile));
@@ -65,9 +71,12 @@ namespace EncryptLib.Tests
         }
 
         [Fact]
-        public void WrongKeyLengthGivesEmpty()
+        public void TextCallsThrowOnBadKeyOrCiphertext()
         {
-            Assert.Equal("", tool.AesEncryptBase64(Text, "short key", CryptoIv));
+            string EncryptString = tool.AesEncryptBase64(Text, CryptoKey, CryptoIv);
+
+            Assert.ThrowsAny<CryptographicException>(() => tool.AesEncryptBase64(Text, "short key", CryptoIv));
+            Assert.ThrowsAny<CryptographicException>(() => tool.AesDecryptBase64(EncryptString, "fedcba9876543210fedcba9876543210", CryptoIv));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -45,6 +46,7 @@ namespace EncryptLib
             }
             catch (Exception ex)
             {
+                throw;
             }
             return EncryptString;
         }
@@ -74,6 +76,7 @@ namespace EncryptLib
             }
             catch (Exception ex)
             {
+                throw;
             }
             return DecryptString;
         }
@@ -149,7 +152,7 @@ namespace EncryptLib
             aes.IV = ivBytes;
 
             DateTime dt = DateTime.Now;
-            string dts = dt.ToString("yyyy/MM/dd/HH/mm/ss");
+            string dts = dt.ToString("yyyy/MM/dd/HH/mm/ss", CultureInfo.InvariantCulture);
             byte[] dataBytes = Encoding.UTF8.GetBytes(dts);
 
             //读取源文件
