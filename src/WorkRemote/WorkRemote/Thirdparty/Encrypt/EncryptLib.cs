@@ -21,21 +21,21 @@ namespace EncryptLib
     public class Encrypt : EncryptTool
     {
         //加密
-        private string DoAesEncrypt(string Source, byte[] keyBytes, byte[] ivBtes)
+        private string DoAesEncrypt(string Source, byte[] keyBytes, byte[] ivBytes)
         {
             string EncryptString = "";
             try
             {
                 #region Main
-                AesCryptoServiceProvider aesBase64 = new AesCryptoServiceProvider();
-                aesBase64.Key = keyBytes;
-                aesBase64.IV = ivBtes;
+                AesCryptoServiceProvider aes = new AesCryptoServiceProvider();
+                aes.Key = keyBytes;
+                aes.IV = ivBytes;
 
                 byte[] source = Encoding.UTF8.GetBytes(Source);
 
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream(ms, aesBase64.CreateEncryptor(), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(ms, aes.CreateEncryptor(), CryptoStreamMode.Write))
                     {
                         cs.Write(source, 0, source.Length);
                         cs.FlushFinalBlock();
@@ -52,20 +52,20 @@ namespace EncryptLib
         }
 
         //解密
-        private string DoAesDecrypt(string Source, byte[] keyBytes, byte[] ivBtes)
+        private string DoAesDecrypt(string Source, byte[] keyBytes, byte[] ivBytes)
         {
             string DecryptString = "";
             try
             {
                 #region Main
-                AesCryptoServiceProvider aesBase64 = new AesCryptoServiceProvider();
-                aesBase64.Key = keyBytes;
-                aesBase64.IV = ivBtes;
+                AesCryptoServiceProvider aes = new AesCryptoServiceProvider();
+                aes.Key = keyBytes;
+                aes.IV = ivBytes;
 
                 byte[] source = Convert.FromBase64String(Source);
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream(ms, aesBase64.CreateDecryptor(), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Write))
                     {
                         cs.Write(source, 0, source.Length);
                         cs.FlushFinalBlock();
@@ -86,9 +86,9 @@ namespace EncryptLib
         {
             #region Main
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = Encoding.UTF8.GetBytes(CryptoIv);
+            byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
 
-            string EncryptString = DoAesEncrypt(SourceStr, keyBytes, ivBtes);
+            string EncryptString = DoAesEncrypt(SourceStr, keyBytes, ivBytes);
             return EncryptString;
             #endregion
         }
@@ -98,9 +98,9 @@ namespace EncryptLib
         {
             #region Main
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = Encoding.UTF8.GetBytes(CryptoIv);
+            byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
 
-            string DecryptString = DoAesDecrypt(SourceStr, keyBytes, ivBtes);
+            string DecryptString = DoAesDecrypt(SourceStr, keyBytes, ivBytes);
             return DecryptString;
             #endregion
         }
@@ -111,9 +111,9 @@ namespace EncryptLib
             #region Main
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
-            string EncryptString = DoAesEncrypt(Source, keyBytes, ivBtes);
+            string EncryptString = DoAesEncrypt(Source, keyBytes, ivBytes);
             return EncryptString;
             #endregion
         }
@@ -124,9 +124,9 @@ namespace EncryptLib
             #region Main
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
-            byte[] ivBtes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
+            byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
-            string DecryptString = DoAesDecrypt(Source, keyBytes, ivBtes);
+            string DecryptString = DoAesDecrypt(Source, keyBytes, ivBytes);
             return DecryptString;
             #endregion
         }
