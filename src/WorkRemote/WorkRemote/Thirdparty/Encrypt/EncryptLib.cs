@@ -44,7 +44,7 @@ namespace EncryptLib
                 }
                 #endregion
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -74,7 +74,7 @@ namespace EncryptLib
                 }
                 #endregion
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -88,8 +88,7 @@ namespace EncryptLib
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
 
-            string EncryptString = DoAesEncrypt(SourceStr, keyBytes, ivBytes);
-            return EncryptString;
+            return DoAesEncrypt(SourceStr, keyBytes, ivBytes);
             #endregion
         }
 
@@ -100,8 +99,7 @@ namespace EncryptLib
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBytes = Encoding.UTF8.GetBytes(CryptoIv);
 
-            string DecryptString = DoAesDecrypt(SourceStr, keyBytes, ivBytes);
-            return DecryptString;
+            return DoAesDecrypt(SourceStr, keyBytes, ivBytes);
             #endregion
         }
 
@@ -113,8 +111,7 @@ namespace EncryptLib
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
-            string EncryptString = DoAesEncrypt(Source, keyBytes, ivBytes);
-            return EncryptString;
+            return DoAesEncrypt(Source, keyBytes, ivBytes);
             #endregion
         }
 
@@ -126,8 +123,7 @@ namespace EncryptLib
             byte[] keyBytes = Encoding.UTF8.GetBytes(CryptoKey);
             byte[] ivBytes = md5.ComputeHash(Encoding.UTF8.GetBytes("28854491"));
 
-            string DecryptString = DoAesDecrypt(Source, keyBytes, ivBytes);
-            return DecryptString;
+            return DoAesDecrypt(Source, keyBytes, ivBytes);
             #endregion
         }
 
@@ -151,8 +147,7 @@ namespace EncryptLib
             aes.Key = keyBytes;
             aes.IV = ivBytes;
 
-            DateTime dt = DateTime.Now;
-            string dts = dt.ToString("yyyy/MM/dd/HH/mm/ss", CultureInfo.InvariantCulture);
+            string dts = DateTime.Now.ToString("yyyy/MM/dd/HH/mm/ss", CultureInfo.InvariantCulture);
             byte[] dataBytes = Encoding.UTF8.GetBytes(dts);
 
             //读取源文件
